@@ -81,6 +81,16 @@ namespace LNSSPlugIn
 			SendMessage(hwndHeader, HDM_SETIMAGELIST, new IntPtr(0), il.Handle);
 		}
 
+		/// <summary>
+		/// Sets the image shown in a column header, from the list view's small image list.
+		/// </summary>
+		/// <param name="column">Column header to set the image on.</param>
+		/// <param name="imageIndex">Index of the image: 1 ascending, 2 descending, 3 none.</param>
+		public static void SetHeaderImage(ColumnHeader column, int imageIndex)
+		{
+			column.ImageIndex = imageIndex;
+		}
+
 		/// <summary> Perfomrs the sorting.</summary>
 		/// <remarks> This method should be called whenever a sort is requested</remarks>
 		public static void SortList(ListView lv, int columnIdx, SortOrder order)

@@ -4,7 +4,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using LandetroLogging;
+using GfiLogging;
 
 namespace LNSSPlugIn
 {
@@ -95,7 +95,7 @@ namespace LNSSPlugIn
             if((!p_bPerScan) || (strQueryString==null) ||
                 (strQueryString.Length==0))
             {
-                LANDETROLog.LogEntry(LANDETROLogType.Detail, "Getting TestSQL for query <{0}> with condition <{1}> on value <{2}>...",
+                GFILog.LogEntry(GFILogType.Detail, "Getting TestSQL for query <{0}> with condition <{1}> on value <{2}>...",
                     p_strQuery,p_strCondition,p_strValue);
                 strQueryString = p_filterQuery.GetConditionProperty("TestSQL");
             }
