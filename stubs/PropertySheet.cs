@@ -61,11 +61,6 @@ namespace Host
 				page.LoadData(p_appPlugIn, m_filter);
 		}
 
-		public IEntityPlugin GetPage(int p_nPage)
-		{
-			return m_pages[p_nPage];
-		}
-
 		private void Page_OnChange()
 		{
 		}

@@ -4,8 +4,10 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using AppPlugin;
+using Host;
 using LNSSPlugIn;
 using Mono.Data.Sqlite;
+using reporterCRMI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -58,6 +60,26 @@ namespace LNSSPlugIn.Tests
 			return plugIn;
 		}
 
+		/// <summary> Adds a filter with the given tabs under repPlugIn1 in the data file.</summary>
+		protected static Filter AddFilter(string p_strId, string p_strTabs)
+		{
+			XmlDocument xmlDoc = LoadFile("pluginLNSSData.xml");
+			XmlElement xmlTool = (XmlElement)xmlDoc.SelectSingleNode("//tool[@id='repPlugIn1']");
+			xmlTool.InnerXml += "<filter id='" + p_strId + "' name='" + p_strId + "' favorite='0'>" + p_strTabs + "</filter>";
+			xmlDoc.Save(Path.Combine(m_strDataDir, "pluginLNSSData.xml"));
+			Framework frFilter = new Framework();
+			frFilter.SetXMLFileName("\\Plug-ins\\LNSS\\\\pluginLNSSData.xml");
+			return frFilter.LNSSData.FindFilter(p_strId);
+		}
+
+		/// <summary> The host's property sheet on the plug-in's selected node, shown.</summary>
+		protected static PropertySheet OpenSheet(PlugInClass p_plugIn, bool p_bAddFilter)
+		{
+			PropertySheet sheet = new PropertySheet(p_plugIn, p_bAddFilter);
+			sheet.Show();
+			return sheet;
+		}
+
 		protected static XmlDocument LoadFile(string p_strName)
 		{
 			XmlDocument xmlDoc = new XmlDocument();
@@ -69,6 +91,12 @@ namespace LNSSPlugIn.Tests
 		{
 			XmlElement xmlFilter = (XmlElement)LoadFile("pluginLNSSData.xml").SelectSingleNode("//filter[@id='" + p_strFilterId + "']");
 			return xmlFilter == null ? null : xmlFilter.GetAttribute(p_strAttribute);
+		}
+
+		protected static string FilterTab(string p_strFilterId, string p_strTab, string p_strAttribute)
+		{
+			XmlElement xmlTab = (XmlElement)LoadFile("pluginLNSSData.xml").SelectSingleNode("//filter[@id='" + p_strFilterId + "']/tab[@name='" + p_strTab + "']");
+			return xmlTab.GetAttribute(p_strAttribute);
 		}
 
 		/// <summary> Runs the action on the next modal dialog that opens, as a user would act on it.</summary>
