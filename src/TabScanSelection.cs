@@ -63,10 +63,8 @@ namespace LNSSPlugIn
 			p_filter.SetProperty("useLastScan", true, checkUseLastScan.Checked.ToString());
 			if (listViewScans.SelectedItems.Count == 1)
 			{
-				// Items and m_arrayConditions are filled in the same order, so a list index finds
-				// its ScanItem; this holds only while the list is unsorted, because a column sort
-				// reorders the items but not the array.
-				ScanItem scans = (ScanItem)m_arrayConditions[listViewScans.SelectedIndices[0]];
+				// Each list item carries its ScanItem, so the choice holds after a column sort too.
+				ScanItem scans = (ScanItem)listViewScans.SelectedItems[0].Tag;
 				p_filter.SetProperty("scanSession", true, scans.strScanId);
 			}else{
 				// An empty session is saved when nothing is selected; GetDataParam then builds no
@@ -142,6 +140,7 @@ namespace LNSSPlugIn
 					item.SubItems.Add(scan.strProfile);
 					item.SubItems.Add(scan.dtScanDate.ToString());
 					item.SubItems.Add(scan.bCompleted.ToString());
+					item.Tag = scan;
 					m_arrayConditions.Add(scan);
 
 					objRst.MoveNext();

@@ -57,8 +57,20 @@ namespace Host
 				tabPage.Controls.Add(m_pages[i].PluginControl);
 				m_tabControl.TabPages.Add(tabPage);
 			}
-			foreach (IEntityPlugin page in m_pages)
-				page.LoadData(p_appPlugIn, m_filter);
+		}
+
+		/// <summary>
+		/// Each page is shown as it loads, so that its controls exist. The Period page tells the Scan
+		/// Selection page its state while it loads, so the pages are loaded last to first.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			for (int i = m_pages.Length - 1; i >= 0; i--)
+			{
+				m_tabControl.SelectedIndex = i;
+				m_pages[i].LoadData(m_appPlugIn, m_filter);
+			}
 		}
 
 		private void Page_OnChange()
