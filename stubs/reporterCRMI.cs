@@ -78,6 +78,13 @@ namespace reporterCRMI
 			return arrayChildren;
 		}
 
+		/// <summary> The first child element of a tag, or null.</summary>
+		internal static XmlElement First(XmlNode p_xmlParent, string p_strTag)
+		{
+			ArrayList arrayChildren = Children(p_xmlParent, p_strTag);
+			return arrayChildren.Count > 0 ? (XmlElement)arrayChildren[0] : null;
+		}
+
 		/// <summary> The first child element of a tag whose attribute has the value, or null.</summary>
 		internal static XmlElement Child(XmlNode p_xmlParent, string p_strTag, string p_strAttribute, string p_strValue)
 		{
@@ -245,8 +252,7 @@ namespace reporterCRMI
 
 		public bool MoveFirstQuery()
 		{
-			ArrayList arrayQueries = Framework.Children(m_xmlTab, "query");
-			m_xmlQuery = arrayQueries.Count > 0 ? (XmlElement)arrayQueries[0] : null;
+			m_xmlQuery = Framework.First(m_xmlTab, "query");
 			return m_xmlQuery != null;
 		}
 
@@ -310,8 +316,7 @@ namespace reporterCRMI
 
 		public string GetFirstQuery()
 		{
-			ArrayList arrayQueries = Framework.Children(m_xmlRoot, "query");
-			m_xmlQuery = arrayQueries.Count > 0 ? (XmlElement)arrayQueries[0] : null;
+			m_xmlQuery = Framework.First(m_xmlRoot, "query");
 			return Framework.Attribute(m_xmlQuery, "name");
 		}
 
@@ -334,8 +339,7 @@ namespace reporterCRMI
 
 		public string GetFirstCondition()
 		{
-			ArrayList arrayConditions = Framework.Children(m_xmlQuery, "condition");
-			m_xmlCondition = arrayConditions.Count > 0 ? (XmlElement)arrayConditions[0] : null;
+			m_xmlCondition = Framework.First(m_xmlQuery, "condition");
 			return Framework.Attribute(m_xmlCondition, "name");
 		}
 

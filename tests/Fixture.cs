@@ -72,6 +72,15 @@ namespace LNSSPlugIn.Tests
 			return frFilter.LNSSData.FindFilter(p_strId);
 		}
 
+		/// <summary> The host's main window, shown, with a node selected.</summary>
+		protected static MainForm OpenHost(string p_strSelectedId)
+		{
+			MainForm form = new MainForm();
+			form.Show();
+			form.m_treeReports.SelectedNode = form.FindNode(p_strSelectedId);
+			return form;
+		}
+
 		/// <summary> The host's property sheet on the plug-in's selected node, shown.</summary>
 		protected static PropertySheet OpenSheet(PlugInClass p_plugIn, bool p_bAddFilter)
 		{

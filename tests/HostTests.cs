@@ -9,14 +9,6 @@ namespace LNSSPlugIn.Tests
 {
 	public class HostTests : Fixture
 	{
-		private static MainForm OpenHost(string p_strSelectedId)
-		{
-			MainForm form = new MainForm();
-			form.Show();
-			Select(form, p_strSelectedId);
-			return form;
-		}
-
 		private static void Select(MainForm p_form, string p_strId)
 		{
 			p_form.m_treeReports.SelectedNode = p_form.FindNode(p_strId);
