@@ -442,7 +442,7 @@ namespace LNSSPlugIn
 			if (comboCondition.SelectedIndex >= 0)
 				m_nLastConditionIndex = comboCondition.SelectedIndex;
 			else
-				comboCondition.SelectedIndex = m_nLastCondition;
+				comboCondition.SelectedIndex = m_nLastConditionIndex;
 			LoadConditionDescription();
 		}
 		private void textValue_TextChanged(object sender, System.EventArgs e)
@@ -487,10 +487,9 @@ namespace LNSSPlugIn
 			// check #1: see if we need to check for all characters to be numeric
 			if (InSet(nCondition, m_setNumberic))
 			{
-				// char.IsNumber also accepts non-ASCII digits and numeric symbols such as
-				// fractions.
+				// Only the plain digits 0 to 9 pass; other numeric characters are refused.
 				for (int i = 0; i < strUserInput.Length; i++)
-					if (!char.IsNumber(strUserInput[i]))
+					if (strUserInput[i] < '0' || strUserInput[i] > '9')
 					{
 						MessageBox.Show(null, "Value is not a valid number", 
 										"Northwind Console", MessageBoxButtons.OK, 
@@ -595,9 +594,9 @@ namespace LNSSPlugIn
 
 		private void textValue_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
-			// Blocks typing once 128 characters are reached; control keys such as Backspace are
-			// blocked too.
-			if (textValue.Text.Length >= 128)
+			// Blocks typing once 128 characters are reached; control keys such as Backspace still
+			// pass.
+			if (textValue.Text.Length >= 128 && !char.IsControl(e.KeyChar))
 			{
 				MessageBeep(0x7FFFFFFF);
 				e.Handled = true;

@@ -770,7 +770,7 @@ namespace LNSSPlugIn
 						//set as not favorites report.
 						Framework frLNSSConfig = new Framework();
 						frLNSSConfig.SetXMLFileName( m_strTemplatesPath + m_strXMLFileName);
-						FxTool report = frLNSSConfig.MainTool.FindTool( m_strItemId);
+						FxTool report = frLNSSConfig.MainTool.FindTool( m_strItemId.Remove(0,3));
 						report.SetProperty( "favorite", "0");
 						report.SaveConfig( m_strTemplatesPath + m_strXMLFileName);
 					}
@@ -780,8 +780,8 @@ namespace LNSSPlugIn
 						Framework frLNSS = new Framework();
 						frLNSS.SetXMLFileName( m_strTemplatesPath + m_strXMLFilter);
 						FilterFramework filterFrame = frLNSS.LNSSData;
-						filterFrame.MoveToTool( m_strItemId);
-						Filter filter = filterFrame.FindFilter( m_strItemId);
+						filterFrame.MoveToTool( m_strItemId.Remove(0,3));
+						Filter filter = filterFrame.FindFilter( m_strItemId.Remove(0,3));
 						filter.SetProperty( "favorite", false, "0");
 						filter.SaveFilters( m_strTemplatesPath + m_strXMLFilter);
 					}

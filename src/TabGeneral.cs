@@ -172,7 +172,7 @@ namespace LNSSPlugIn
                 string strQueryString = FormatQueryString(bPerScan, p_filter.GetQueryProperty("name"),
                                                             p_filter.GetQueryProperty("stringcondition"),
                                                             p_filter.GetQueryProperty(null),
-                                                            p_filter.GetQueryProperty("operator"),
+                                                            nCount > 0 ? p_filter.GetQueryProperty("operator") : null,
                                                             filterQuery);
 
                 if(strQueryString!=null && strQueryString.Length>0)
@@ -243,7 +243,8 @@ namespace LNSSPlugIn
                 // name does not count as a duplicate.
                 if (fw.NodeExists(textFilterName.Text,m_strFilterId, m_appPlugin.m_strItemId))
                 {
-                    System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window)null, "The filter name already exists", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    if (!Silent)
+                        System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window)null, "The filter name already exists", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     textFilterName.Focus();
                     retval = false;
                 }
@@ -251,7 +252,8 @@ namespace LNSSPlugIn
                     m_appPlugin.m_strFiltername = textFilterName.Text;
                 if (retval==true && textFilterName.Text.Trim().Length == 0)
                 {
-                    System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window)null, "The filter name cannot be empty", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    if (!Silent)
+                        System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window)null, "The filter name cannot be empty", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     textFilterName.Focus();
                     retval = false;
                 }				

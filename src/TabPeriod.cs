@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AppPlugin;
 using reporterCRMI;
 using System.Reflection;
+using System.Globalization;
 
 namespace LNSSPlugIn
 {
@@ -60,14 +61,14 @@ namespace LNSSPlugIn
   }
 
   /// <summary>
-  /// Returns the parsed number rendered again, or the literal NULL when the text does not parse as
-  /// a double.
+  /// Returns the parsed number rendered again with a point for the decimals, as SQL reads it, or the
+  /// literal NULL when the text does not parse as a double.
   /// </summary>
   private static string ToSqlNumber(string p_strValue)
   {
    double dValue;
    if (double.TryParse(p_strValue, out dValue))
-    return dValue.ToString();
+    return dValue.ToString(CultureInfo.InvariantCulture);
    return "NULL";
   }
 
@@ -94,15 +95,15 @@ namespace LNSSPlugIn
      {
       case 0:    // Today
        if (bIsAccess)
-        strSQL += "(int([Scans].[CreatedOn])=int(" + dt.ToOADate().ToString() + "))";
+        strSQL += "(int([Scans].[CreatedOn])=int(" + dt.ToOADate().ToString(CultureInfo.InvariantCulture) + "))";
        else
-        strSQL += "(floor(cast([Scans].[CreatedOn] as float))=floor(" + dt.AddDays(-2).ToOADate().ToString() + "))";
+        strSQL += "(floor(cast([Scans].[CreatedOn] as float))=floor(" + dt.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + "))";
        break;
       case 1:    // Yesterday
        if (bIsAccess)
-        strSQL += "(int([Scans].[CreatedOn])=int(" + dt.AddDays(-1).ToOADate().ToString() + "))";
+        strSQL += "(int([Scans].[CreatedOn])=int(" + dt.AddDays(-1).ToOADate().ToString(CultureInfo.InvariantCulture) + "))";
        else
-        strSQL += "(floor(cast([Scans].[CreatedOn] as float))=floor(" + dt.AddDays(-3).ToOADate().ToString() + "))";
+        strSQL += "(floor(cast([Scans].[CreatedOn] as float))=floor(" + dt.AddDays(-3).ToOADate().ToString(CultureInfo.InvariantCulture) + "))";
        break;
       // The window is seven whole days counting today: whole days from today minus 6 through
       // today.
@@ -110,53 +111,53 @@ namespace LNSSPlugIn
        if (bIsAccess)
        {
         strSQL += "((int([Scans].[CreatedOn])>=int(" + dt.AddDays(-6).
-         ToOADate().ToString() + ")) AND (int([Scans].[CreatedOn])<=int(" +
-         dt.ToOADate().ToString() + ")))";
+         ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND (int([Scans].[CreatedOn])<=int(" +
+         dt.ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
        }
        else
        {
         // Both bounds are shifted by the same two days as the single-day case; today minus 8 to
         // today minus 2 on the OADate scale is today minus 6 to today in SQL Server's float days.
         strSQL += "((floor(cast([Scans].[CreatedOn] as float))>=floor(" +
-         dt.AddDays(-8).ToOADate().ToString() + ")) AND " +
+         dt.AddDays(-8).ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND " +
          "(floor(cast([Scans].[CreatedOn] as float))<=floor(" +
-         dt.AddDays(-2).ToOADate().ToString() + ")))";
+         dt.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
        }
        break;
       case 3:   // Current month
        if (bIsAccess)
        {
         strSQL += "((datepart(\"m\", [Scans].[CreatedOn]) = datepart(\"m\", " +
-         dt.ToOADate().ToString() + ")) AND " +
+         dt.ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND " +
          "(datepart(\"yyyy\", [Scans].[CreatedOn]) = " +
-         "datepart(\"yyyy\", " + dt.ToOADate().ToString() + ")))";
+         "datepart(\"yyyy\", " + dt.ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
        }
        else
        {
         // datepart here receives a number, which SQL Server reads as days since 1900-01-01, hence
         // the same two-day shift before taking the month and year.
         strSQL += "((datepart(\"m\", [Scans].[CreatedOn]) = datepart(\"m\", " +
-         dt.AddDays(-2).ToOADate().ToString() + ")) AND " +
+         dt.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND " +
          "(datepart(\"yyyy\", [Scans].[CreatedOn]) = " +
-         "datepart(\"yyyy\", " + dt.AddDays(-2).ToOADate().ToString() + ")))";
+         "datepart(\"yyyy\", " + dt.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
        }
        break;
       case 4:    // Last month
        if (bIsAccess)
        {
         strSQL += "((datepart(\"m\", [Scans].[CreatedOn]) = datepart(\"m\", " +
-         dt.AddMonths(-1).ToOADate().ToString() +
+         dt.AddMonths(-1).ToOADate().ToString(CultureInfo.InvariantCulture) +
          ")) AND (datepart(\"yyyy\", [Scans].[CreatedOn]) = " +
-         "datepart(\"yyyy\", " + dt.AddMonths(-1).ToOADate().ToString() + ")))";
+         "datepart(\"yyyy\", " + dt.AddMonths(-1).ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
        }
        else
        {
-        // The two-day shift is applied before going back a month, so both date bases agree on
-        // which calendar month is meant.
+        // The month is gone back first and the two-day shift applied after, so the shifted
+        // number still falls in the previous month on the first days of a month.
         strSQL += "((datepart(\"m\", [Scans].[CreatedOn]) = datepart(\"m\", " +
-         dt.AddDays(-2).AddMonths(-1).ToOADate().ToString() +
+         dt.AddMonths(-1).AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) +
          ")) AND (datepart(\"yyyy\", [Scans].[CreatedOn]) = " +
-         "datepart(\"yyyy\", " + dt.AddDays(-2).AddMonths(-1).ToOADate().ToString() +
+         "datepart(\"yyyy\", " + dt.AddMonths(-1).AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) +
          ")))";
        }
        break;
@@ -173,7 +174,7 @@ namespace LNSSPlugIn
       dFromDate = Convert.ToDouble(p_filter.GetProperty("dayDate", true));
       DateTime dtFromDate = DateTime.FromOADate(dFromDate);
       strSQL += "(floor(cast([Scans].[CreatedOn] as float))=floor(" +
-       dtFromDate.AddDays(-2).ToOADate().ToString() + "))";
+       dtFromDate.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + "))";
      }
      break;
     case 2:    // Month
@@ -201,9 +202,9 @@ namespace LNSSPlugIn
       DateTime dtFromDate = DateTime.FromOADate(dFromDate);
       dToDate = Convert.ToDouble(p_filter.GetProperty("rangeLast", true));
       DateTime dtToDate = DateTime.FromOADate(dToDate);
-      strSQL += "(([Scans].[CreatedOn]>=" + dtFromDate.AddDays(-2).ToOADate().ToString() +
+      strSQL += "(([Scans].[CreatedOn]>=" + dtFromDate.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) +
        ") AND ([Scans].[CreatedOn]<=" +
-       dtToDate.AddDays(-2).ToOADate().ToString() + "))";
+       dtToDate.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + "))";
      }
      break;
     default:
@@ -227,15 +228,15 @@ namespace LNSSPlugIn
     if (bIsAccess)
     {
      strSQL += "((int([Scans].[CreatedOn])>=int(" + dt.AddDays(-6).
-      ToOADate().ToString() + ")) AND (int([Scans].[CreatedOn])<=int(" +
-      dt.ToOADate().ToString() + ")))";
+      ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND (int([Scans].[CreatedOn])<=int(" +
+      dt.ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
     }
     else
     {
      strSQL += "((floor(cast([Scans].[CreatedOn] as float))>=floor(" +
-      dt.AddDays(-8).ToOADate().ToString() + ")) AND " +
+      dt.AddDays(-8).ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND " +
       "(floor(cast([Scans].[CreatedOn] as float))<=floor(" +
-      dt.AddDays(-2).ToOADate().ToString() + ")))";
+      dt.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
     }
    } 
    else
@@ -243,15 +244,15 @@ namespace LNSSPlugIn
     if (bIsAccess)
     {
      strSQL += "((int([Scans].[CreatedOn])>=int(" + dt.AddDays(-29).
-      ToOADate().ToString() + ")) AND (int([Scans].[CreatedOn])<=int(" +
-      dt.ToOADate().ToString() + ")))";
+      ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND (int([Scans].[CreatedOn])<=int(" +
+      dt.ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
     }
     else
     {
      strSQL += "((floor(cast([Scans].[CreatedOn] as float))>=floor(" +
-      dt.AddDays(-31).ToOADate().ToString() + ")) AND " +
+      dt.AddDays(-31).ToOADate().ToString(CultureInfo.InvariantCulture) + ")) AND " +
       "(floor(cast([Scans].[CreatedOn] as float))<=floor(" +
-      dt.AddDays(-2).ToOADate().ToString() + ")))";
+      dt.AddDays(-2).ToOADate().ToString(CultureInfo.InvariantCulture) + ")))";
     }
    }
    return strSQL;
@@ -301,8 +302,9 @@ namespace LNSSPlugIn
     DateTime dtTo = dateToDate.Value.Date.Add(dateToTime.Value.TimeOfDay);
     if (dtFrom.CompareTo(dtTo) > 0 && radioDateRange.Checked)
     {
-      MessageBox.Show(null, "The starting date must always be earlier than the ending date", 
-        "LANDETROReporter", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+      if (!Silent)
+        MessageBox.Show(null, "The starting date must always be earlier than the ending date", 
+          "LANDETROReporter", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
       bRetVal = false;
     }
     return bRetVal;

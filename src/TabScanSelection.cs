@@ -84,7 +84,8 @@ namespace LNSSPlugIn
 				checkUseLastScan.Checked == false &&
 				listViewScans.SelectedItems.Count == 0)
 			{
-				MessageBox.Show(null, "At least one scan should be selected or the Use Last Scan option", "Scan Reporter", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+				if (!Silent)
+					MessageBox.Show(null, "At least one scan should be selected or the Use Last Scan option", "Scan Reporter", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
 				bOK = false;
 			}
 
@@ -303,6 +304,7 @@ namespace LNSSPlugIn
 			catch (Exception ex)
 			{
 				GFILog.LogEntry(GFILogType.Error, ex.Message);
+				sCondition = "";
 			}
 
 			return sCondition;

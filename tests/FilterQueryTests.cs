@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using Xunit;
 
@@ -30,6 +31,30 @@ namespace LNSSPlugIn.Tests
 			Assert.Equal(new string[] { "is", "contains", "is not" }, conditions);
 			Assert.Equal("Computer name", dialog.labelCondition.Text);
 			Assert.Equal("Computer name contains [web]", strSummary);
+		}
+
+		[Fact]
+		public void ALostConditionSelectionGoesBackToTheLastCondition()
+		{
+			int nSelected = -1;
+			LNSSFilterQuery dialog = new LNSSFilterQuery("Open UDP port", 1, "161", m_strTemplatesPath);
+			using (OnDialog(delegate(Form form)
+			{
+				Application.DoEvents();
+				ComboBox comboCondition = ((LNSSFilterQuery)form).comboCondition;
+				try
+				{
+					comboCondition.SelectedIndex = -1;
+					nSelected = comboCondition.SelectedIndex;
+				}
+				catch (ArgumentOutOfRangeException)
+				{
+					// the dialog still closes, so the failure shows and the run goes on
+				}
+				Press(form, "Cancel");
+			}))
+				dialog.ShowDialog();
+			Assert.Equal(1, nSelected);
 		}
 
 		[Fact]

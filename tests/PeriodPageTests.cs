@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using AppPlugin;
 using Host;
@@ -80,6 +82,25 @@ namespace LNSSPlugIn.Tests
 			Assert.Equal("(([Scans].[CreatedOn]>=" + 46000.25 + ") AND ([Scans].[CreatedOn]<=" + 46002.75 + "))", page.GetDataParam(plugIn, filter));
 			filter.SetProperty("selectedType", true, "0");
 			Assert.StartsWith("((int([Scans].[CreatedOn])>=int(" + DateTime.Now.AddDays(-6).ToOADate().ToString().Substring(0, 5), page.GetDataParam(plugIn, filter));
+		}
+
+		[Fact]
+		public void WritesNumbersWithAPointUnderACommaLocale()
+		{
+			Filter filter = AddFilter("filterPlugIn9", "<tab name='tabPeriod' selectedType='3' rangeFirst='46000,25' rangeLast='46002,75'/>");
+			PlugInClass plugIn = NewPlugIn("filterPlugIn9");
+			CultureInfo oldCulture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal("(([Scans].[CreatedOn]>=46000.25) AND ([Scans].[CreatedOn]<=46002.75))", new TabPeriod().GetDataParam(plugIn, filter));
+				AppPlugIn.s_strConnectionString = "Provider=SQLOLEDB;Data Source=scans";
+				Assert.Equal("(([Scans].[CreatedOn]>=45998.25) AND ([Scans].[CreatedOn]<=46000.75))", new TabPeriod().GetDataParam(plugIn, filter));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = oldCulture;
+			}
 		}
 
 		[Fact]

@@ -112,6 +112,10 @@ namespace LNSSPlugIn.Tests
 
 			Assert.Equal("([Scans].[Session]='9')", page.GetDataParam(plugIn, AddFilter("filterPlugIn5", Tabs("4", "False", "9,3"))));
 			Assert.Contains("The session #9 was not found.", m_log.ToString());
+
+			// an error half way through the condition gives no condition
+			UseDatabase();
+			Assert.Equal("", page.GetDataParam(plugIn, AddFilter("filterPlugIn4", Tabs("4", "False", "3"))));
 		}
 
 		[Fact]
