@@ -106,11 +106,11 @@ namespace LNSSPlugIn
 			if (m_arrayConditions != null)
 				m_arrayConditions.Clear();
 
+			ADODB.Connection objConn = new Connection();
 			try
 			{
 				string strConn = m_appPlugin.GetConnectionString();
 		
-				ADODB.Connection objConn = new Connection();
 				objConn.Open(strConn, "", "", 0);
 				
 				ADODB.Recordset objRst = new Recordset();
@@ -150,6 +150,12 @@ namespace LNSSPlugIn
 			catch (Exception ex)
 			{
 				GFILog.LogEntry(GFILogType.Error, ex.Message);
+			}
+			finally
+			{
+				// Closing the connection closes its recordset too.
+				if (objConn.State == (int)ObjectStateEnum.adStateOpen)
+					objConn.Close();
 			}
 
 			if (p_filter == null)
@@ -215,6 +221,7 @@ namespace LNSSPlugIn
 			
 			string sCondition = "";
 
+			ADODB.Connection objConn = new Connection();
 			try
 			{
 				p_filter.SelectTab("tabPeriod");
@@ -235,7 +242,6 @@ namespace LNSSPlugIn
 
 					string strConn = m_appPlugin.GetConnectionString();
 		
-					ADODB.Connection objConn = new Connection();
 					objConn.Open(strConn, "", "", 0);
 				
 					ADODB.Recordset objRst = new Recordset();
@@ -247,6 +253,7 @@ namespace LNSSPlugIn
 						sSessions = objRst.Fields["Session"].Value.ToString();
 					else
 						sSessions="";
+					objConn.Close();
 				}else{
                     sSessions = p_filter.GetProperty("scanSession", true);
 				}
@@ -257,7 +264,6 @@ namespace LNSSPlugIn
 				{
 					string strConn = m_appPlugin.GetConnectionString();
 		
-					ADODB.Connection objConn = new Connection();
 					objConn.Open(strConn, "", "", 0);
 				
 					ADODB.Recordset objRst = new Recordset();
@@ -306,6 +312,12 @@ namespace LNSSPlugIn
 				GFILog.LogEntry(GFILogType.Error, ex.Message);
 				sCondition = "";
 			}
+			finally
+			{
+				// Closing the connection closes its recordset too.
+				if (objConn.State == (int)ObjectStateEnum.adStateOpen)
+					objConn.Close();
+			}
 
 			return sCondition;
 		}
@@ -319,9 +331,9 @@ namespace LNSSPlugIn
 		{
 			string sCondition = "";
 			string sSessions="";
+			ADODB.Connection objConn = new Connection();
 			try
 			{	
-				ADODB.Connection objConn = new Connection();
 				objConn.Open(sConnectionString, "", "", 0);
 				
 				ADODB.Recordset objRst = new Recordset();
@@ -344,6 +356,12 @@ namespace LNSSPlugIn
 			catch (Exception ex)
 			{
 				GFILog.LogEntry(GFILogType.Error, ex.Message);
+			}
+			finally
+			{
+				// Closing the connection closes its recordset too.
+				if (objConn.State == (int)ObjectStateEnum.adStateOpen)
+					objConn.Close();
 			}
 
 			return sCondition;

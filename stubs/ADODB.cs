@@ -13,6 +13,8 @@ namespace ADODB
 
 	public enum LockTypeEnum { adLockOptimistic = 3 }
 
+	public enum ObjectStateEnum { adStateClosed = 0, adStateOpen = 1 }
+
 	public class Field
 	{
 		public object Value;
@@ -29,6 +31,19 @@ namespace ADODB
 			// a missing database file is an error, as it is for ADO
 			m_sqliteConnection = new SqliteConnection("Data Source=" + builder["Data Source"] + ";FailIfMissing=True");
 			m_sqliteConnection.Open();
+		}
+
+		public int State
+		{
+			get { return m_sqliteConnection != null && m_sqliteConnection.State == System.Data.ConnectionState.Open ? (int)ObjectStateEnum.adStateOpen : (int)ObjectStateEnum.adStateClosed; }
+		}
+
+		/// <summary> Closes the SQLite connection; as in ADO, closing a closed connection is an error.</summary>
+		public void Close()
+		{
+			if (State == (int)ObjectStateEnum.adStateClosed)
+				throw new COMException("Operation is not allowed when the object is closed.");
+			m_sqliteConnection.Close();
 		}
 	}
 
