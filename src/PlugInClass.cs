@@ -420,7 +420,7 @@ namespace LNSSPlugIn
 					//add node to the tree
 					Filter filter = filterFrame.FindFilter( wizardData.FilterId);
 					Bitmap iconBitMap = GetIcon( report.GetProperty("imageIndex"));
-					((FrameworkPlugin)this)._Framework.AddSubnodes( this, m_strItemId, 
+					_Framework.AddSubnodes( this, m_strItemId, 
 						filter.GetProperty("name", false), wizardData.FilterId, 
 						iconBitMap, iconBitMap);
 				}
@@ -515,8 +515,8 @@ namespace LNSSPlugIn
 					filterFrame.SaveFilters( m_strTemplatesPath + m_strXMLFilter);
 
 					//update node
-					((FrameworkPlugin)this)._Framework.DeleteNode( m_strItemId);
-					((FrameworkPlugin)this)._Framework.SendRequest( this, "MainApp", "RemoveFavoriteReport", false, 
+					_Framework.DeleteNode( m_strItemId);
+					_Framework.SendRequest( this, "MainApp", "RemoveFavoriteReport", false, 
 						"fav" + m_strItemId);
 				}
 			}
@@ -547,7 +547,7 @@ namespace LNSSPlugIn
 				else
 					strReportId = m_strItemId;
 
-				((FrameworkPlugin)this)._Framework.SendRequest( null, "MainApp", "RefreshNodeBefore", false);
+				_Framework.SendRequest( null, "MainApp", "RefreshNodeBefore", false);
 
 				ActionItem action = (ActionItem) sender;
 				switch( action.Name)
@@ -581,8 +581,8 @@ namespace LNSSPlugIn
 			finally
 			{
 				m_bLoading = false;
-				((FrameworkPlugin)this)._Framework.SendRequest( this, "MainApp", "UpdateToolbar", false);
-				((FrameworkPlugin)this)._Framework.SendRequest( null, "MainApp", "RefreshNodeAfter", false);
+				_Framework.SendRequest( this, "MainApp", "UpdateToolbar", false);
+				_Framework.SendRequest( null, "MainApp", "RefreshNodeAfter", false);
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace LNSSPlugIn
 				//call wizard
 				CustomReportsWizard wizard = new CustomReportsWizard( stringResources, wizardData);
 				if( wizard.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-					((FrameworkPlugin)this)._Framework.SendRequest( this, "ScheduledReport", 
+					_Framework.SendRequest( this, "ScheduledReport", 
 						"AddNewScheduledReport", false);
 				else
 					GFILog.LogEntry( GFILogType.Error, wizard.GetError());
@@ -668,7 +668,7 @@ namespace LNSSPlugIn
 				//call wizard
 				CustomReportsWizard wizard = new CustomReportsWizard( stringResources, wizardData);
 				if( wizard.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-					((FrameworkPlugin)this)._Framework.SendRequest( this, "ScheduledReport", 
+					_Framework.SendRequest( this, "ScheduledReport", 
 						"AddNewScheduledReport", false);
 				else
 					GFILog.LogEntry( GFILogType.Error, wizard.GetError());
@@ -707,7 +707,7 @@ namespace LNSSPlugIn
 					{
 						Bitmap iconBitMap = GetIcon( report.GetProperty("imageIndex"));
 
-						((FrameworkPlugin)this)._Framework.SendRequest( this, "MainApp", "AddFavoriteReport", false, 
+						_Framework.SendRequest( this, "MainApp", "AddFavoriteReport", false, 
 							new object[]{this, report.GetProperty("name"), "fav" + m_strItemId, iconBitMap, iconBitMap});
 
 						// The flag is saved only after the request is sent, so if the request
@@ -740,7 +740,7 @@ namespace LNSSPlugIn
 						FxTool report = frLNSSConfig.MainTool.FindTool( filterFrame.GetParentID());
 						Bitmap iconBitMap = GetIcon( report.GetProperty("imageIndex"));
 
-						((FrameworkPlugin)this)._Framework.SendRequest( this, "MainApp", "AddFavoriteReport", false, 
+						_Framework.SendRequest( this, "MainApp", "AddFavoriteReport", false, 
 							new object[]{this, filter.GetProperty("name", false), "fav" + m_strItemId, iconBitMap, iconBitMap});
 
 						// The filter's flag is saved to the filter data file with the same path it
@@ -786,7 +786,7 @@ namespace LNSSPlugIn
 						filter.SaveFilters( m_strTemplatesPath + m_strXMLFilter);
 					}
 
-					((FrameworkPlugin)this)._Framework.SendRequest( this, "MainApp", "RemoveFavoriteReport", false, m_strItemId);
+					_Framework.SendRequest( this, "MainApp", "RemoveFavoriteReport", false, m_strItemId);
 				}
 			}
 			catch(System.Exception exc)

@@ -244,7 +244,7 @@ namespace LNSSPlugIn
                 if (fw.NodeExists(textFilterName.Text,m_strFilterId, m_appPlugin.m_strItemId))
                 {
                     if (!Silent)
-                        System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window)null, "The filter name already exists", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                        System.Windows.Forms.MessageBox.Show(null, "The filter name already exists", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     textFilterName.Focus();
                     retval = false;
                 }
@@ -253,7 +253,7 @@ namespace LNSSPlugIn
                 if (retval==true && textFilterName.Text.Trim().Length == 0)
                 {
                     if (!Silent)
-                        System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window)null, "The filter name cannot be empty", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                        System.Windows.Forms.MessageBox.Show(null, "The filter name cannot be empty", "LANDETROReporter", System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     textFilterName.Focus();
                     retval = false;
                 }				
