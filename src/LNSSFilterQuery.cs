@@ -605,8 +605,8 @@ namespace LNSSPlugIn
 
 		private void listFilterConditions_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			// Key value 13 is Enter; it acts like Next only when exactly one item is selected.
-			if (e.KeyValue == 13 && listFilterConditions.SelectedItems.Count == 1)
+			// Enter acts like Next only when exactly one item is selected.
+			if (e.KeyCode == Keys.Enter && listFilterConditions.SelectedItems.Count == 1)
 				buttonNext_Click(sender, null);
 		}
 

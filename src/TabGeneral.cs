@@ -804,12 +804,12 @@ namespace LNSSPlugIn
         private void listConditions_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             // remove a condition if "Del" is pressed and only one condition is selected
-            if(e.KeyValue==46 && listConditions.SelectedItems.Count==1)
+            if(e.KeyCode==Keys.Delete && listConditions.SelectedItems.Count==1)
             {
                 buttonRemove_Click(sender, null);
             }
 
-            if(e.KeyValue==13 && listConditions.SelectedItems.Count==1)
+            if(e.KeyCode==Keys.Enter && listConditions.SelectedItems.Count==1)
             {
                 // edit a condition if "Enter" is pressed and only one condition is selected
                 buttonEdit_Click(sender, null);
