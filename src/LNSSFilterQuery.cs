@@ -149,7 +149,7 @@ namespace LNSSPlugIn
 		/// Each set holds property positions in the template list, checked against
 		/// m_nLastCondition; 40 and 41 are in both the numeric set and the port set.
 		/// </summary>
-		protected int[] m_setNumberic = new int[]{7, 40, 41};
+		protected int[] m_setNumeric = new int[]{7, 40, 41};
 		protected int[] m_setCharsNotAllowed = new int[]{2, 3, 4};
 		protected int[] m_setPorts = new int[]{40, 41};
 
@@ -485,7 +485,7 @@ namespace LNSSPlugIn
 			int nCondition = m_nLastCondition;
 
 			// check #1: see if we need to check for all characters to be numeric
-			if (InSet(nCondition, m_setNumberic))
+			if (InSet(nCondition, m_setNumeric))
 			{
 				// Only the plain digits 0 to 9 pass; other numeric characters are refused.
 				for (int i = 0; i < strUserInput.Length; i++)

@@ -24,7 +24,7 @@ namespace LNSSPlugIn
 		private System.Windows.Forms.ColumnHeader columnProfile;
 		private System.Windows.Forms.ColumnHeader columnDate;
 		private System.Windows.Forms.ColumnHeader columnCompleted;
-		private System.Collections.ArrayList m_arrayConditions;
+		private System.Collections.ArrayList m_arrayScans;
 		private System.Windows.Forms.ImageList imageList;
 		private int m_nSortColumn;
 
@@ -37,7 +37,7 @@ namespace LNSSPlugIn
 			m_nSortColumn = -1;
 
 			// Initialize members.
-			m_arrayConditions = new ArrayList();
+			m_arrayScans = new ArrayList();
 		}
 
 		#region Dispose
@@ -64,8 +64,8 @@ namespace LNSSPlugIn
 			if (listViewScans.SelectedItems.Count == 1)
 			{
 				// Each list item carries its ScanItem, so the choice holds after a column sort too.
-				ScanItem scans = (ScanItem)listViewScans.SelectedItems[0].Tag;
-				p_filter.SetProperty("scanSession", true, scans.strScanId);
+				ScanItem scan = (ScanItem)listViewScans.SelectedItems[0].Tag;
+				p_filter.SetProperty("scanSession", true, scan.strScanId);
 			}else{
 				// An empty session is saved when nothing is selected; GetDataParam then builds no
 				// condition for it.
@@ -103,8 +103,8 @@ namespace LNSSPlugIn
 			// Both collections are cleared together so list indexes keep matching array indexes.
 			listViewScans.Items.Clear();
 			
-			if (m_arrayConditions != null)
-				m_arrayConditions.Clear();
+			if (m_arrayScans != null)
+				m_arrayScans.Clear();
 
 			ADODB.Connection objConn = new Connection();
 			try
@@ -127,10 +127,10 @@ namespace LNSSPlugIn
 					scan.strScanTarget = objRst.Fields["ScanTarget"].Value.ToString();
 					scan.strProfile = objRst.Fields["Profile"].Value.ToString();
 					scan.dtScanDate = Convert.ToDateTime(objRst.Fields["CreatedOn"].Value.ToString());
-					string sC = objRst.Fields["ScansEnded"].Value.ToString();
+					string strScansEnded = objRst.Fields["ScansEnded"].Value.ToString();
 					// Only a ScansEnded value of exactly 1 counts as completed; a non-numeric
 					// value throws and ends the loading.
-					if (sC != null && Convert.ToInt32(sC) == 1)
+					if (strScansEnded != null && Convert.ToInt32(strScansEnded) == 1)
 						scan.bCompleted= true;
 					else
 						scan.bCompleted= false;
@@ -142,7 +142,7 @@ namespace LNSSPlugIn
 					item.SubItems.Add(scan.dtScanDate.ToString());
 					item.SubItems.Add(scan.bCompleted.ToString());
 					item.Tag = scan;
-					m_arrayConditions.Add(scan);
+					m_arrayScans.Add(scan);
 
 					objRst.MoveNext();
 				}
@@ -178,20 +178,20 @@ namespace LNSSPlugIn
 				// Restore all properties...
 				p_filter.SelectTab("tabScanSelection");			
 				string strUseLast = p_filter.GetProperty("useLastScan", true);
-				string strScanSessino = p_filter.GetProperty("scanSession", true);
+				string strScanSession = p_filter.GetProperty("scanSession", true);
 
 				if (strUseLast != null &&
 					strUseLast.Length > 0 &&
 					Convert.ToBoolean(strUseLast))
 					checkUseLastScan.Checked = true;
 
-				if (m_arrayConditions != null)
+				if (m_arrayScans != null)
 				{			
-					for (int i = 0;i<m_arrayConditions.Count;i++)
+					for (int i = 0;i<m_arrayScans.Count;i++)
 					{
 						// Only the first matching session is selected, because the list allows one
 						// selection.
-						if (((ScanItem)m_arrayConditions[i]).strScanId.Equals(strScanSessino))
+						if (((ScanItem)m_arrayScans[i]).strScanId.Equals(strScanSession))
 						{
 							listViewScans.Items[i].Selected = true;
 							break;
@@ -284,8 +284,8 @@ namespace LNSSPlugIn
 						objRst.MoveFirst();
 						while (!objRst.EOF)
 						{
-							string sS = objRst.Fields["Session"].Value.ToString();
-							if (sS == strScanSession)
+							string strSession = objRst.Fields["Session"].Value.ToString();
+							if (strSession == strScanSession)
 							{
 								bFind = true;
 								break;
